@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using HalwayiCore;
+using HalwayiCore.Code.Types;
+
+namespace cstub
+{
+    /// <summary>
+    /// Turns selected macro constants of a parsed stub into u8 extern variables so a test can
+    /// change them at run time.
+    /// </summary>
+    public class StubMorpher : IStubMorpher
+    {
+        #region Construction
+
+        public StubMorpher(IFileGlobber globber)
+        {
+            _globber = globber;
+        }
+
+        #endregion
+
+        #region Implements IStubMorpher
+
+        /// <summary>
+        /// Both arguments must be non-null; an empty globs array means every constant is morphed.
+        /// </summary>
+        public void MorphConstantsToVariables(LogicalStub stub, string[] globs)
+        {
+            if (globs == null) throw new ArgumentNullException("globs");
+            if (stub == null) throw new ArgumentNullException("stub");
+
+            if (stub.Constants.Count == 0)
+                return;
+
+            var constant_names = create_a_list_of_all_constant_names(stub);
+
+            var constants_to_morph = find_constants_to_morph( globs, constant_names.ToArray() );
+
+            // With no matches the stub is left untouched, so Constants and ExternedVariables keep
+            // their original list instances.
+            if ( constants_to_morph.Count > 0 )
+                {
+                // Works on a copy and assigns it back, so the header's constant list is replaced
+                // rather than edited in place.
+                var constants = new List< MacroConstant >();
+                constants.AddRange( stub.Constants );
+
+                filter_out_constants_which_are_to_be_morphed( constants_to_morph, constants );
+
+                stub.Constants = constants;
+
+                var new_variables = convert_constants_to_variables( stub, constants_to_morph );
+                stub.ExternedVariables = new_variables;
+                }
+            }
+
+        /// <summary>
+        /// Existing externed variables keep their order and the morphed ones are appended, each
+        /// typed "u8" whatever the macro's value.
+        /// </summary>
+        static List< Variable > convert_constants_to_variables( LogicalStub stub
+                                                              , List< String > constants_to_morph )
+            {
+            var new_variables = new List< Variable >();
+            new_variables.AddRange( stub.ExternedVariables );
+
+            foreach ( var constant in constants_to_morph )
+                new_variables.Add( new Variable( "u8", constant ) )
+                              ;
+
+            return new_variables;
+            }
+
+        /// <summary>
+        /// Removes only the first constant with each name; a name matched by two globs is looked up
+        /// twice, and the second lookup finds nothing and removes null.
+        /// </summary>
+        void filter_out_constants_which_are_to_be_morphed( List< String > constants_to_morph
+                                                         , List< MacroConstant > source_list )
+            {
+            foreach ( var filterable_name in constants_to_morph )
+                source_list.Remove( find_constant( source_list, filterable_name ) );
+            }
+
+        MacroConstant find_constant( List< MacroConstant > source, String name )
+            {
+            foreach ( var c in source )
+                if ( c.Name == name )
+                    return c;
+
+            return null;
+            }
+
+        /// <summary>
+        /// Names matched by several globs appear once per glob, which also adds a duplicate u8
+        /// variable for each extra match.
+        /// </summary>
+        List< String > find_constants_to_morph( String[] globs, String[] constant_names_array )
+            {
+            var ret = new List< String >();
+
+            if ( globs.Length == 0 )
+                ret.AddRange( constant_names_array );
+            else
+                foreach ( var glob in globs )
+                    ret.AddRange( _globber.ResolveFiles( constant_names_array
+                                                       , glob
+                                                       , string.Empty
+                                                       , true ) )
+                                   ;
+
+            return ret;
+            }
+
+        static List< string > create_a_list_of_all_constant_names( LogicalStub stub )
+            {
+            var ret = new List< string >();
+
+            foreach ( var constant in stub.Constants )
+                ret.Add( constant.Name );
+
+            return ret;
+            }
+
+        #endregion
+
+        #region Fields
+
+        IFileGlobber _globber;
+
+        #endregion
+        }
+}
