@@ -77,7 +77,7 @@ namespace cstub
             else 
                 name = Path.GetFileNameWithoutExtension(@out);
             
-            CodeRenderer code_renderer = new CodeRenderer();
+            ICodeRenderer code_renderer = new StubHelper();
 
             // impl LogicalCFilter
             LogicalCFilter logical_code_filter = new LogicalCFilter();
@@ -87,7 +87,7 @@ namespace cstub
                                                             // this class can inherit this filter
             
             // Impl ReturnerPrototype
-            ReturnerFunctionPrototype.CodeRenderer = new CodeRenderer();
+            ReturnerFunctionPrototype.CodeRenderer = new StubHelper();
             
             LogicalCFileParser logical_parser = new LogicalCFileParser(new CFileParser(new OptionParser()),
                 new CParserUtils() );

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using HalwayiCore.Code.Types;
-using HalwayiCore.Parsers;
+using DalrotroCore.Code.Types;
+using DalrotroCore.Parsers;
 
 namespace cstub
 {

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 
+using DalrotroCore.Code;
 using DalrotroCore.Code.Types;
 
 namespace cstub
 {
-    public class StubHelper : IStubHelper
+    public class StubHelper : IStubHelper, ICodeRenderer
     {
 
         public string CreateFunctionDeclaration(Function function, bool print_extern = false)

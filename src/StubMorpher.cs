@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using HalwayiCore;
-using HalwayiCore.Code.Types;
+using DalrotroCore;
+using DalrotroCore.Code.Types;
 
 namespace cstub
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using System.Text;
-using HalwayiCore.Code.Types;
-using HalwayiCore.Parsers;
-using HalwayiCore.Parsers.Utils;
+using DalrotroCore.Code.Types;
+using DalrotroCore.Parsers;
+using DalrotroCore.Parsers.Utils;
 using SystemInterface.IO;
 using cstub.Transformers;
 
@@ -94,6 +94,7 @@ namespace cstub
             {
                 Settings = settings
             };
+            logical_stub.CreateReturnerVariableList();
 
             return logical_stub;
             }

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using HalwayiCore.Code;
-using HalwayiCore.Code.Types;
-using HalwayiCore.Parsers;
+using DalrotroCore.Code;
+using DalrotroCore.Code.Types;
+using DalrotroCore.Parsers;
 
 namespace cstub
 {

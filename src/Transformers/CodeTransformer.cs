@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using HalwayiCore.Parsers;
+using DalrotroCore.Parsers;
 
 
 namespace cstub.Transformers

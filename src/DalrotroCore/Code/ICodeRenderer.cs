@@ -1,0 +1,9 @@
+using DalrotroCore.Code.Types;
+
+namespace DalrotroCore.Code
+{
+    public interface ICodeRenderer
+    {
+        string CreateFunctionDeclaration(Function function, bool isHeader = true);
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalrotroCore.Parsers
+{
+    public interface ILogicalCFileParser
+    {
+        LogicalCHeader ParseHeaderFileContents(string contents);
+    }
+}

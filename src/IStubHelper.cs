@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+using DalrotroCore.Code.Types;
+
+namespace cstub
+{
+    public interface IStubHelper
+    {
+        void TransposeEmptyArrayVariables(List<Variable> list);
+    }
+}

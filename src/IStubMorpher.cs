@@ -1,0 +1,7 @@
+namespace cstub
+{
+    public interface IStubMorpher
+    {
+        void MorphConstantsToVariables(LogicalStub stub, string[] globs);
+    }
+}

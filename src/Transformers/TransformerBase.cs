@@ -1,0 +1,6 @@
+namespace cstub.Transformers
+{
+    public abstract class TransformerBase
+    {
+    }
+}
