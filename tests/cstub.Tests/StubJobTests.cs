@@ -102,13 +102,14 @@ static inline uint8_t sensor_twice(uint8_t v) { return v * 2; }
         }
 
         [Fact]
-        public void InjectedCodeIsStubbed()
+        public void InjectedCodeIsStubbedWhateverTheFilters()
         {
-            StubRun run = new StubRun(SensorHeader, "--inject=#define EXTRA 7,uint8_t extra_count(void)");
+            StubRun run = new StubRun(SensorHeader, "--inject=#define EXTRA 7,uint8_t extra_count(void)", "--ignore=.constants,.funcs");
 
             Assert.Contains("#define EXTRA 7", run.SqueezedHeader);
             Assert.Contains("uint8_t extra_count (void);", run.SqueezedHeader);
             Assert.Contains("uint8_t extra_count (void) { return extra_count_ReturnValue; }", run.SqueezedSource);
+            Assert.DoesNotContain("#define SENSOR_COUNT", run.Header);
         }
 
         [Fact]
