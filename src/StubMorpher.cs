@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DalrotroCore;
 using DalrotroCore.Code.Types;
 
@@ -72,10 +73,6 @@ namespace cstub
             return new_variables;
             }
 
-        /// <summary>
-        /// Removes only the first constant with each name; a name matched by two globs is looked up
-        /// twice, and the second lookup finds nothing and removes null.
-        /// </summary>
         void filter_out_constants_which_are_to_be_morphed( List< String > constants_to_morph
                                                          , List< MacroConstant > source_list )
             {
@@ -92,10 +89,6 @@ namespace cstub
             return null;
             }
 
-        /// <summary>
-        /// Names matched by several globs appear once per glob, which also adds a duplicate u8
-        /// variable for each extra match.
-        /// </summary>
         List< String > find_constants_to_morph( String[] globs, String[] constant_names_array )
             {
             var ret = new List< String >();
@@ -110,7 +103,7 @@ namespace cstub
                                                        , true ) )
                                    ;
 
-            return ret;
+            return ret.Distinct().ToList();
             }
 
         static List< string > create_a_list_of_all_constant_names( LogicalStub stub )

@@ -63,7 +63,7 @@ static inline uint8_t sensor_twice(uint8_t v) { return v * 2; }
             Assert.Contains("void sensor_read_Returns (uint16_t value) { sensor_read_ReturnValue = value; }", c);
 
             File.WriteAllText(Path.Combine(run.Directory, "board.h"), "");
-            Assert.Equal("", compile(run.Directory, "sensor_stub.c"));
+            Assert.Equal("", Compile(run.Directory, "sensor_stub.c"));
         }
 
         [Fact]
@@ -160,7 +160,7 @@ static inline uint8_t sensor_twice(uint8_t v) { return v * 2; }
             Assert.Single(Directory.GetFiles(directory));
         }
 
-        static string compile(string directory, string file)
+        public static string Compile(string directory, string file)
         {
             ProcessStartInfo gcc = new ProcessStartInfo("gcc", "-fsyntax-only -I. " + file)
             {
