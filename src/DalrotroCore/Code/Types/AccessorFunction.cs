@@ -12,7 +12,7 @@ namespace DalrotroCore.Code.Types
             Variable = variable;
         }
 
-        public Function Function { get; set; }
-        public Variable Variable { get; set; }
+        public Function Function { get; private set; }
+        public Variable Variable { get; private set; }
     }
 }

@@ -9,8 +9,8 @@ namespace DalrotroCore.Code.Types
             Parameters = new FunctionParameter[0];
         }
 
-        public string Name { get; set; }
-        public string ReturnFullType { get; set; }
+        public string Name { get; private set; }
+        public string ReturnFullType { get; private set; }
         public FunctionParameter[] Parameters { get; set; }
         public bool IsExterned { get; set; }
     }

@@ -8,7 +8,7 @@ namespace DalrotroCore.Code.Types
             Value = value;
         }
 
-        public string Name { get; set; }
+        public string Name { get; private set; }
         public string Value { get; set; }
     }
 }

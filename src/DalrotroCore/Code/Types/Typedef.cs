@@ -8,7 +8,7 @@ namespace DalrotroCore.Code.Types
             RawDeclaration = raw_declaration;
         }
 
-        public string Name { get; set; }
-        public string RawDeclaration { get; set; }
+        public string Name { get; private set; }
+        public string RawDeclaration { get; private set; }
     }
 }

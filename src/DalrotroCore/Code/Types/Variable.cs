@@ -74,7 +74,7 @@ namespace DalrotroCore.Code.Types
         /// <summary>
         /// The size in bytes of a known type, else 0.
         /// </summary>
-        public int KnownSize
+        internal int KnownSize
         {
             get
             {
