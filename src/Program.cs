@@ -10,7 +10,7 @@ namespace cstub
             try
             {
                 // The license check runs before any argument is parsed. A failure goes through the
-                // same catch and only prints its message.
+                // same catch.
                 KeyValidator.Validate();
                 
                 CStubBoot boot = new CStubBoot();
@@ -18,9 +18,9 @@ namespace cstub
             }
             catch(Exception error)
             {
-                // Every failure, including the usage text, is reported as a message only. The exit
-                // code stays 0.
+                // Every failure, including the usage text, is reported as a message and exit code 1.
                 Console.WriteLine("Error: " + Environment.NewLine + error.Message);
+                Environment.ExitCode = 1;
             }
         }
     }

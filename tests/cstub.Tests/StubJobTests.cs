@@ -138,7 +138,7 @@ static inline uint8_t sensor_twice(uint8_t v) { return v * 2; }
         }
 
         [Fact]
-        public void StartPrintsTheLicenceRefusalAndWritesNothing()
+        public void StartPrintsTheLicenceRefusalFailsAndWritesNothing()
         {
             string directory = Path.Combine(Path.GetTempPath(), "cstub_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
@@ -146,6 +146,7 @@ static inline uint8_t sensor_twice(uint8_t v) { return v * 2; }
             StringWriter output = new StringWriter();
             TextWriter console = Console.Out;
             Console.SetOut(output);
+            int exit_code;
             try
             {
                 typeof(CStubBoot).Assembly.EntryPoint.Invoke(null, new object[] {
@@ -154,9 +155,12 @@ static inline uint8_t sensor_twice(uint8_t v) { return v * 2; }
             finally
             {
                 Console.SetOut(console);
+                exit_code = Environment.ExitCode;
+                Environment.ExitCode = 0;
             }
 
             Assert.Contains("No valid licence key was found.", output.ToString());
+            Assert.Equal(1, exit_code);
             Assert.Single(Directory.GetFiles(directory));
         }
 
