@@ -183,7 +183,7 @@ namespace cstub
             
             // The IsNullOrEmpty check is already covered by IsNullOrWhiteSpace.
             if(cli_options.Contains("c_types_header")
-            && (string.IsNullOrEmpty(cli_options["c_types_header"][0]) || string.IsNullOrWhiteSpace(cli_options["c_types_header"][0])))
+            && (cli_options["c_types_header"].IsFlag || string.IsNullOrEmpty(cli_options["c_types_header"][0]) || string.IsNullOrWhiteSpace(cli_options["c_types_header"][0])))
                 throw new InvalidOperationException("No c_types_header provided.");
             
             // we can only accept int agruments for assign_from.
@@ -199,7 +199,7 @@ namespace cstub
             
             if(assign_string_found)
             {
-                if(assign_strings.Length > 1)
+                if(assign_strings.Length != 1)
                     throw new InvalidOperationException("assign_from can only have a single value.");
                 
                 int v;
