@@ -175,7 +175,7 @@ namespace cstub
             if(!cli_options.HasArg0)
                 throw new InvalidOperationException("Nothing to stub.. pointless.");
 
-            if(!cli_options.Contains("output"))
+            if(!cli_options.Contains("output") || cli_options["output"].IsFlag)
                 throw new InvalidOperationException("No output file specified!");
 
             if(cli_options.Contains("only") && cli_options["only"].Values.Length == 0)
