@@ -7,8 +7,8 @@ using DalrotroCore.Code.Types;
 namespace cstub
 {
     /// <summary>
-    /// Turns selected macro constants of a parsed stub into u8 extern variables so a test can
-    /// change them at run time.
+    /// Turns selected macro constants of a parsed stub into u8 (uint8_t with stdint.h) extern
+    /// variables so a test can change them at run time.
     /// </summary>
     public class StubMorpher : IStubMorpher
     {
@@ -58,7 +58,8 @@ namespace cstub
 
         /// <summary>
         /// Existing externed variables keep their order and the morphed ones are appended, each
-        /// typed "u8" whatever the macro's value.
+        /// typed "u8" whatever the macro's value, or "uint8_t" when the types header is stdint.h,
+        /// whose typedef of u8 is only in the source file.
         /// </summary>
         static List< Variable > convert_constants_to_variables( LogicalStub stub
                                                               , List< String > constants_to_morph )
@@ -66,8 +67,9 @@ namespace cstub
             var new_variables = new List< Variable >();
             new_variables.AddRange( stub.ExternedVariables );
 
+            var type = stub.Settings["c_types_header"][ 0 ] == "stdint.h" ? "uint8_t" : "u8";
             foreach ( var constant in constants_to_morph )
-                new_variables.Add( new Variable( "u8", constant ) )
+                new_variables.Add( new Variable( type, constant ) )
                               ;
 
             return new_variables;

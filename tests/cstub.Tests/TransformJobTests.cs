@@ -48,8 +48,8 @@ namespace cstub.Tests
 
             Assert.Contains("#define ERR_NONE 0", run.SqueezedHeader);
             Assert.DoesNotContain("#define SENSOR", run.Header);
-            Assert.Contains("extern u8 SENSOR_COUNT; extern u8 SENSOR_RATE;", run.SqueezedHeader);
-            Assert.Single(Regex.Matches(run.Source, @"u8\s+SENSOR_COUNT;"));
+            Assert.Contains("extern uint8_t SENSOR_COUNT; extern uint8_t SENSOR_RATE;", run.SqueezedHeader);
+            Assert.Single(Regex.Matches(run.Source, @"uint8_t\s+SENSOR_COUNT;"));
             Assert.Contains("SENSOR_COUNT = 0; SENSOR_RATE = 0;", run.SqueezedSource);
         }
 
@@ -89,8 +89,9 @@ namespace cstub.Tests
         {
             LogicalStub stub = new LogicalStub(new LogicalCFileParser(new CFileParser(new OptionParser()), new CParserUtils())
                 .ParseHeaderFileContents(ErrorHeader), "s");
+            stub.Settings = new OptionParser().ParseAllOptions(args.Append("--c_types_header=stdint.h").ToArray(), false);
             new LogicalTransformer(new StubMorpher(new FileGlobber()), new FileGlobber())
-                .ApplyAllTransformations(stub, new OptionParser().ParseAllOptions(args, false));
+                .ApplyAllTransformations(stub, stub.Settings);
             return stub;
         }
     }
