@@ -10,14 +10,9 @@ namespace cstub.Transformers
 
         #region Implements ICodeTransformer
 
-        /// <summary>
-        /// The copy keeps the caller's string apart from the result; the input must be non-null.
-        /// </summary>
         public string ApplyAllTransformations(string source_code, AllOptions settings)
             {
-            var new_code = string.Copy( source_code );
-
-            return StripCode( new_code, settings );
+            return StripCode( source_code, settings );
             }
 
         public string StripCode( string source_code, AllOptions settings )
