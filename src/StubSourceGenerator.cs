@@ -173,13 +173,13 @@ namespace cstub
             {
             const string randomize_function = "_Randomize();";
 
-            var pointees = new List< Variable >();
+            var pointer_variables = new List< Variable >();
 
             foreach ( var variable in stub.ExternedVariables )
                 if ( !variable.isPointer )
                     var_setups.Add( "\t" + variable.Name + randomize_function );
                 else
-                    pointees.Add( variable );
+                    pointer_variables.Add( variable );
 
             foreach ( var pair in stub.GetterSetterPairs )
                 var_setups.Add ( "\t" + pair.CommonVariable.Name + randomize_function );
@@ -197,8 +197,8 @@ namespace cstub
                 contents.Insert( 3, "\tsrand(" + seed + ");");
                 }
 
-            foreach ( var pointee in pointees )
-                contents.Add( "\t" + pointee.GenerateInitializationCode() );
+            foreach ( var pointer_variable in pointer_variables )
+                contents.Add( "\t" + pointer_variable.GenerateInitializationCode() );
             
             // _Reset ends by calling _Randomize, so returning-function values are refreshed as
             // well as the variables.
@@ -273,8 +273,7 @@ namespace cstub
                     // A u8 counter only holds 0..255, so lengths above 254 use u16. A macro length
                     // is unknown here, so it always gets u16.
                     var word_size = v.ArrayLength > 254 ? "u16" : "u8";
-                    var string_length = v.ArrayLength;
-                    var array_length  = string_length.ToString();
+                    var array_length  = v.ArrayLength.ToString();
                     if ( v.isArrayLengthDefinedByMacro )
                         {
                         array_length = v.ArrayMacroLength;
@@ -304,13 +303,13 @@ namespace cstub
             foreach ( var pair in stub.GetterSetterPairs )
                 {
                 var getter = _renderer.CreateFunctionDeclaration
-                    ( pair.Getter.Function as FunctionPrototype, false )
+                    ( pair.Getter.Function, false )
                       + " "
                       + create_getter_body( pair )
                       ;
 
                 var setter = _renderer.CreateFunctionDeclaration
-                    ( pair.Setter.Function as FunctionPrototype, false )
+                    ( pair.Setter.Function, false )
                       + " "
                       + create_setter_body( pair )
                       ;
@@ -354,22 +353,22 @@ namespace cstub
 
             // The setter parameter name with leading and trailing underscores trimmed is used as
             // the source in the body.
-            var setter_function_name = pair.Setter.Variable.Name.Trim( new[]{ '_' } );
+            var setter_parameter_name = pair.Setter.Variable.Name.Trim( new[]{ '_' } );
             
             // Unknown types are copied with memcpy using the size of the stub variable, so no
             // conversion is needed for struct-like types.
             if ( vs.isPointer )
                 if (pair.isExactMatch)
-                    return "{ "+ v.Name +" = " + setter_function_name + "; }";
+                    return "{ "+ v.Name +" = " + setter_parameter_name + "; }";
                 else if ( vs.isKnownType )
-                    return "{ " + v.Name + " = *"+ setter_function_name + "; }";
+                    return "{ " + v.Name + " = *"+ setter_parameter_name + "; }";
                 else
-                    return "{ memcpy( &" + v.Name + ", "+ setter_function_name +", sizeof( "+ v.Name +" ) ); }";
+                    return "{ memcpy( &" + v.Name + ", "+ setter_parameter_name +", sizeof( "+ v.Name +" ) ); }";
             else
                 if ( v.isKnownType )
-                    return "{ " + v.Name + " = " + setter_function_name + "; }";
+                    return "{ " + v.Name + " = " + setter_parameter_name + "; }";
                 else
-                    return "{ memcpy( &" + v.Name + ", &" + setter_function_name + ", sizeof( "+ v.Name +" ) ); }";
+                    return "{ memcpy( &" + v.Name + ", &" + setter_parameter_name + ", sizeof( "+ v.Name +" ) ); }";
             }
 
         /// <summary>
@@ -399,14 +398,14 @@ namespace cstub
             if (stub.ReturningFunctions.Count != 0)
                 contents.Add("// Returning Functions");
 
-            foreach ( var service in stub.ReturningFunctions )
-                contents.Add( service.CreateDeclaration() );
+            foreach ( var returner in stub.ReturningFunctions )
+                contents.Add( returner.CreateDeclaration() );
             
             if (stub.ReturningFunctions.Count != 0)
                 contents.Add( "" );
 
-            foreach ( var service in stub.ReturningFunctions )
-                contents.Add( service.CreateReturnsFunctionDeclaration() );
+            foreach ( var returner in stub.ReturningFunctions )
+                contents.Add( returner.CreateReturnsFunctionDeclaration() );
 
             return contents.ToArray();
             }
