@@ -91,10 +91,10 @@ namespace cstub
             
             LogicalCFileParser logical_parser = new LogicalCFileParser(new CFileParser(new OptionParser()),
                 new CParserUtils() );
-            LogicalTransformer tfx = new LogicalTransformer(new StubMorpher(new FileGlobber()), new FileGlobber());
+            LogicalTransformer logical_transformer = new LogicalTransformer(new StubMorpher(new FileGlobber()), new FileGlobber());
 
             StubParser stub_parser = new StubParser(new SystemWrapper.IO.FileWrap(), logical_parser,
-                new CodeTransformer(), tfx, new StubHelper());
+                new CodeTransformer(), logical_transformer, new StubHelper());
             
             LogicalStub injected_stub;
             LogicalStub original_stub = stub_parser.
@@ -263,17 +263,17 @@ namespace cstub
         
         static void resolve_option_name_alias(AllOptions cli_options, string[] aliases, string resolved_option_name)
         {
-            Option found_preserve_option = cli_options.FindOption(aliases);
-            if(found_preserve_option != null)
-                found_preserve_option.Key = resolved_option_name;
+            Option found_option = cli_options.FindOption(aliases);
+            if(found_option != null)
+                found_option.Key = resolved_option_name;
         }
         static void resolve_option_value_alias(AllOptions cli_options, string option_name,
             System.Collections.Generic.List<string> value_aliases, string resolved_value)
         {
-            Option abstract_option = cli_options.FindOption(option_name);
-            if(abstract_option != null)
+            Option option = cli_options.FindOption(option_name);
+            if(option != null)
             {
-                var raw_values_list = new System.Collections.Generic.List<string>(abstract_option.Values);
+                var raw_values_list = new System.Collections.Generic.List<string>(option.Values);
                 bool found = false;
                 for(int rv = 0; rv < raw_values_list.Count; rv++)
                 {
@@ -288,7 +288,7 @@ namespace cstub
                 }
                 
                 if(found)
-                    abstract_option.Values = raw_values_list.ToArray();
+                    option.Values = raw_values_list.ToArray();
             }
         }
         static string[] resolve_value_alias(string[] raw_values, string[] aliases, string resolved_name)
