@@ -147,16 +147,16 @@ namespace cstub
             if ( GetterSetterPairs == null )
                 return;
             
-            var pairs = new List< FunctionPrototype >();
+            var functions = new List< FunctionPrototype >();
         
             foreach ( var pair in GetterSetterPairs )
                 {
                 if ( pair == null )
                     continue;
-                pairs.Add( pair.Getter.Function as FunctionPrototype );
-                pairs.Add( pair.Setter.Function as FunctionPrototype );
+                functions.Add( pair.Getter.Function as FunctionPrototype );
+                functions.Add( pair.Setter.Function as FunctionPrototype );
                 }
-            GetterSetterFunctions = pairs;
+            GetterSetterFunctions = functions;
             }
 
         /// <summary>

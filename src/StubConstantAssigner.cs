@@ -36,10 +36,9 @@ namespace cstub
             List<string> all_const_names = new List<string>();
             foreach(MacroConstant c in stub.Constants)
                 all_const_names.Add(c.Name);
-            string[] all_const_names_array = all_const_names.ToArray();
             
             // glob for all names
-            List<string> filtered_const_names = filter_constants_to_assign(globs, all_const_names_array);
+            List<string> filtered_const_names = filter_constants_to_assign(globs, all_const_names.ToArray());
             
             if(filtered_const_names.Count > 0)
             {

@@ -53,11 +53,11 @@ namespace cstub
 			
 			for(int v = 0; v < list.Count; v++)
 			{
-				var var = list[v];
+				var variable = list[v];
 				// An array declared with no length becomes a pointer of the same element type, as
 				// in "int a[]" turning into "int* a".
-				if(var.isArray && var.ArrayLength == 0)
-					list[v] = new Variable(var.Type + "*", var.Name);
+				if(variable.isArray && variable.ArrayLength == 0)
+					list[v] = new Variable(variable.Type + "*", variable.Name);
 			}
 		}
     }
